@@ -131,11 +131,11 @@ namespace EvreMex.Plugin.IdeaMap
 				}
 			}
 
-			util.ModifyShortcutToMenu(cmMoveFront, "Extra3");
-			util.ModifyShortcutToMenu(cmMoveForword, "Extra4");
-			util.ModifyShortcutToMenu(cmMoveBack, "Extra5");
-			util.ModifyShortcutToMenu(cmMoveBackword, "Extra6");
-			util.ModifyShortcutToMenu(cmModifyText, "Extra7");
+			IdeaMap.util.ModifyShortcutToMenu(cmMoveFront, "Extra3");
+			IdeaMap.util.ModifyShortcutToMenu(cmMoveForword, "Extra4");
+			IdeaMap.util.ModifyShortcutToMenu(cmMoveBack, "Extra5");
+			IdeaMap.util.ModifyShortcutToMenu(cmMoveBackword, "Extra6");
+			IdeaMap.util.ModifyShortcutToMenu(cmModifyText, "Extra7");
 
 			UpdateMenu();
 		}
@@ -192,9 +192,8 @@ namespace EvreMex.Plugin.IdeaMap
 					g.Dispose();
 
 					ImageFormat format;
-					// The extension is matched case-sensitively here, unlike the SVG check above,
-					// so an upper-case ".JPG" falls to the PNG default.
-					switch(Path.GetExtension(dlg.FileName)) {
+					// The extension is matched in lower case, as in the SVG check above.
+					switch(ext) {
 					case ".bmp":
 						format = ImageFormat.Bmp;
 						break;
@@ -793,11 +792,12 @@ namespace EvreMex.Plugin.IdeaMap
 			ls.Adjust(canvas_side, tsAdjustGrid.Checked, grid_side);
 			shape_sel.Add(ls);
 			if(GetVisibleRectangle().IntersectsWith(bound)) {
-				// pos never moves from 0, so the new label is put at the front of the cache.
+				// The new label goes after the other labels, before the first box.
 				int	pos = 0;
 				foreach(Shape s in inrect_shape_list) {
 					if(s is DiagramShape)
 						break;
+					pos ++;
 				}
 				inrect_shape_list.Insert(pos, ls);
 				Invalidate();
@@ -1008,17 +1008,19 @@ namespace EvreMex.Plugin.IdeaMap
 					PointF[] pts = new PointF[4];
 					pts[0] = p1;
 					pts[3] = pt_mc;
-					double	ang = Math.Atan2(p1.Y-pt_mp.Y, p1.X-p1.X);
-					// Buckets the angle into eighths of a half turn. Buckets 0, 3, 4 and 7 route
+					double	ang = Math.Atan2(p1.Y-pt_mc.Y, p1.X-pt_mc.X);
+					if(ang < 0)
+						ang += 2 * Math.PI;
+					// Buckets the angle into eighths of a turn. Buckets 0, 3, 4 and 7 route
 					// the elbow with a vertical middle segment; the others use a horizontal one.
 					int		i = (int)(4 * ang/Math.PI);
 					if(i == 0 || i == 7 || i == 3 || i == 4) {
-						float	sx = (p1.X + pt_mp.X) / 2;
+						float	sx = (p1.X + pt_mc.X) / 2;
 						pts[1] = new PointF(sx, pts[0].Y);
 						pts[2] = new PointF(sx, pts[3].Y);
 					}
 					else {
-						float	sy = (p1.Y + pt_mp.Y) / 2;
+						float	sy = (p1.Y + pt_mc.Y) / 2;
 						pts[1] = new PointF(pts[0].X, sy);
 						pts[2] = new PointF(pts[3].X, sy);
 					}
@@ -1152,12 +1154,13 @@ namespace EvreMex.Plugin.IdeaMap
 				else if(edittype == ShapePointType.Rotate) {
 					foreach(Shape s in shape_sel) {
 						if(!(s is DiagramShape)) {
-							// The centre is in canvas units but pt is in client pixels; the two
-							// are compared unconverted.
+							// The pointer is turned into canvas units to compare it with the
+							// centre.
+							Point	pc = PointToCanvas(pt);
 							float	mx = s.Bounds.Left + s.Bounds.Width / 2;
 							float	my = s.Bounds.Top + s.Bounds.Height / 2;
-							float	dx = pt.X - mx;
-							float	dy = pt.Y - my;
+							float	dx = pc.X - mx;
+							float	dy = pc.Y - my;
 							int	len = 0;
 							// Rotation step is the length of the mouse move. Its sign comes from
 							// the quadrant of the cursor relative to the label centre and the
@@ -1215,7 +1218,7 @@ namespace EvreMex.Plugin.IdeaMap
 					// With Shift, dragging a corner copies one axis delta to the other so both
 					// sides change by the same amount, keeping the size change square.
 					if(edittype != ShapePointType.Shape && (ModifierKeys & Keys.Shift) != 0) {
-						switch(edittype & ~ShapePointType.Connect) {
+						switch(edittype & ~ShapePointType.Size) {
 						case ShapePointType.RightBottom:
 							xx = yy;
 							break;
@@ -1232,7 +1235,7 @@ namespace EvreMex.Plugin.IdeaMap
 					}
 
 					foreach(Shape s in shape_sel) {
-						switch(edittype & ~ShapePointType.Connect) {
+						switch(edittype & ~ShapePointType.Size) {
 						case ShapePointType.Shape:
 							s.Offset(xx, yy);
 							break;
@@ -1285,7 +1288,7 @@ namespace EvreMex.Plugin.IdeaMap
 							Cursor = System.Windows.Forms.Cursors.Hand;
 						}
 						else if((type & ShapePointType.Size) != ShapePointType.None) {
-							switch(type & ~ShapePointType.Connect) {
+							switch(type & ~ShapePointType.Size) {
 							case ShapePointType.Shape:
 								Cursor = System.Windows.Forms.Cursors.SizeAll;
 								break;
@@ -1620,8 +1623,7 @@ namespace EvreMex.Plugin.IdeaMap
 		}
 
 		/// <summary>
-		/// True when the first shape in the selection is a diagram; move front then sizes its
-		/// search by that shape's list, even in a mixed selection.
+		/// True when the first shape in the selection is a diagram.
 		/// </summary>
 		private bool SelIsDiagram
 		{
@@ -1640,8 +1642,8 @@ namespace EvreMex.Plugin.IdeaMap
 		/// </summary>
 		private void cmMoveFront_Click(object sender, EventArgs e)
 		{
-			int count = SelIsDiagram ? diagram_list.Count : label_list.Count;
 			foreach(Shape s in shape_sel) {
+				int count = s is DiagramShape ? diagram_list.Count : label_list.Count;
 				int	pos = FindIndex(s, s is DiagramShape);
 				if(pos != count-1) {
 					int	src = pos;
@@ -1848,6 +1850,9 @@ namespace EvreMex.Plugin.IdeaMap
 		private void tsUndo_Click(object sender, EventArgs e)
 		{
 			history.Undo();
+			shape_sel.Clear();
+			UpdateShapeCache();
+			UpdateMenu();
 			Invalidate();
 			UpdateUndoRedoButton();
 		}
@@ -1855,6 +1860,9 @@ namespace EvreMex.Plugin.IdeaMap
 		private void tsRedo_Click(object sender, EventArgs e)
 		{
 			history.Redo();
+			shape_sel.Clear();
+			UpdateShapeCache();
+			UpdateMenu();
 			Invalidate();
 			UpdateUndoRedoButton();
 		}
@@ -1900,7 +1908,7 @@ namespace EvreMex.Plugin.IdeaMap
 					// The picker's WindowText entry works as a reset: black for text, transparent
 					// for fill and line.
 					if(selector.SelectColor == SystemColors.WindowText) {
-						changed = (selector.SelectColor != Color.Black);
+						changed = (s.FGColor != Color.Black);
 						if(changed)
 							s.FGColor = Color.Black;
 					}
@@ -1911,7 +1919,7 @@ namespace EvreMex.Plugin.IdeaMap
 				}
 				else if(selector == cs_bg && s.BGColor != selector.SelectColor) {
 					if(selector.SelectColor == SystemColors.WindowText) {
-						changed = (selector.SelectColor != Color.Transparent);
+						changed = (s.BGColor != Color.Transparent);
 						if(changed)
 							s.BGColor = Color.Transparent;
 					}
@@ -1922,7 +1930,7 @@ namespace EvreMex.Plugin.IdeaMap
 				}
 				else if(selector == cs_line && s.LineColor != selector.SelectColor) {
 					if(selector.SelectColor == SystemColors.WindowText) {
-						changed = (selector.SelectColor != Color.Transparent);
+						changed = (s.LineColor != Color.Transparent);
 						if(changed)
 							s.LineColor = Color.Transparent;
 					}
@@ -1979,7 +1987,7 @@ namespace EvreMex.Plugin.IdeaMap
 					str = s.Text;
 				}
 			}
-			if(util.ShowInputDialog(this, Properties.Resources.strModifyText, Properties.Resources.strInputLabelText, ref str) == DialogResult.Cancel)
+			if(IdeaMap.util.ShowInputDialog(this, Properties.Resources.strModifyText, Properties.Resources.strInputLabelText, ref str) == DialogResult.Cancel)
 				return;
 
 			foreach(LabelShape s in shape_sel) {
@@ -2091,9 +2099,9 @@ namespace EvreMex.Plugin.IdeaMap
 			// rather than adding a second one.
 			tab.IFirebird.MergeData(tab.TableName, new List<DictionaryEntry>(de), MM_NAME);
 
-			// The name is added to the combo list even when it was already there, so re-saving a
-			// map can list it twice.
-			tsCmbDataName.Items.Add(name);
+			// The name is added to the combo list unless it is already there.
+			if(!tsCmbDataName.Items.Contains(name))
+				tsCmbDataName.Items.Add(name);
 			Text = Properties.Resources.strPluginName + " - " + name;
 		}
 
@@ -2140,7 +2148,7 @@ namespace EvreMex.Plugin.IdeaMap
 
 			nowloading = false;
 			tool_top.Enabled = true;
-			tsSave.Enabled = true;
+			tsSave.Enabled = !table.IFirebird.ReadMember;
 			pctWait.Visible = false;
 			pctWait.Image = null;
 

@@ -13,6 +13,39 @@ using EvreMex.Plugin.IdeaMap.Properties;
 
 namespace EvreMex.Plugin.IdeaMap
 {
+    /// <summary>
+    /// The plug-in class that the host calls: it makes the palette once, and an IdeaMapForm for each
+    /// form that the host asks for. util is the host's helper, handed in by the host.
+    /// </summary>
+    public class IdeaMap : IVVCardFormPlugin, IVVReceivable
+    {
+        public static VVUtility util;
+        ShapesCtrl palette;
+
+        public string PluginName
+        {
+            get { return Resources.strPluginName; }
+        }
+
+        public Type FormType
+        {
+            get { return typeof(IdeaMapForm); }
+        }
+
+        public Control Initialize(VVUtility util)
+        {
+            IdeaMap.util = util;
+            if (palette == null)
+                palette = new ShapesCtrl();
+            return palette;
+        }
+
+        public IVVForm CreateForm(TreeNode node, IFirebirdTable table)
+        {
+            return new IdeaMapForm(node, table, palette);
+        }
+    }
+
     public class DiagramDraw
     {
         static double max_color(double r, double g, double b)
