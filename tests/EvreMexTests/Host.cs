@@ -81,6 +81,34 @@ namespace EvreMexTests
 			}
 		}
 
+		/// <summary>Answers the next modal dialog titled title, once it shows.</summary>
+		public static void OnDialog(string title, Action<Form> answer)
+		{
+			Timer timer = new Timer { Interval = 100 };
+			timer.Tick += delegate {
+				foreach(Form f in Application.OpenForms) {
+					if(f.Text != title) continue;
+					timer.Stop();
+					answer(f);
+					return;
+				}
+			};
+			timer.Start();
+		}
+
+		/// <summary>Types path into the next save dialog and saves.</summary>
+		public static void SaveAs(string path)
+		{
+			OnDialog("Save As", f => {
+				foreach(Control c in f.Controls) {
+					if(c is ComboBox && c.Text == "notitle.png") c.Text = path;
+				}
+				foreach(Control c in f.Controls) {
+					if(c is Button && c.Text == "Save") ((Button)c).PerformClick();
+				}
+			});
+		}
+
 		public void Dispose()
 		{
 			Main.Close();
