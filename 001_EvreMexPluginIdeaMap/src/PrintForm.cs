@@ -33,6 +33,8 @@ namespace EvreMex.Plugin.IdeaMap
 		}
 		private void OnClickPrint(object sender, EventArgs e){
 			try{
+				// The preview leaves its own print controller on the document.
+				document.PrintController = new StandardPrintController();
 				document.Print();
 				Close();
 			}catch(Exception ex){

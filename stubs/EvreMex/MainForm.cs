@@ -88,7 +88,7 @@ namespace EvreMex
 				strips.Height += ts.Height;
 			}
 			if(form.StatusStrip != null) {
-				form.StatusStrip.Dock = DockStyle.Fill;
+				form.StatusStrip.Dock = DockStyle.Top;
 				statusbar.Controls.Add(form.StatusStrip);
 				statusbar.Height = form.StatusStrip.Height;
 			}
