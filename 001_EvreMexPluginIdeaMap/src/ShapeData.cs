@@ -37,15 +37,15 @@ namespace EvreMex.Plugin.IdeaMap
 		public int index;
 		public DiagramType type;
 		public DiagramShape.ConnectShape[] connects;
-		public bool[] farArrows;
+		public bool[] fararrows;
 		public DiagramData(DiagramShape s) : base(s){
 			index = s.Index;
 			type = s.DiagramType;
 			connects = s.CloneConnectData();
-			farArrows = new bool[connects.Length];
+			fararrows = new bool[connects.Length];
 			for(int i=0; i<connects.Length; i++){
 				ConnectData far;
-				farArrows[i] = connects[i].shape.ConnectData.TryGetValue(s, out far) && far.arrow;
+				fararrows[i] = connects[i].shape.ConnectData.TryGetValue(s, out far) && far.arrow;
 			}
 		}
 		/// <summary>
@@ -64,7 +64,7 @@ namespace EvreMex.Plugin.IdeaMap
 			for(int i=0; i<connects.Length; i++){
 				ConnectData cd = connects[i].data, back = new ConnectData();
 				ds.ConnectData[connects[i].shape] = new ConnectData{ arrow = cd.arrow, linetype = cd.linetype, ori_src = cd.ori_src, ori_dest = cd.ori_dest };
-				back.arrow = farArrows[i];
+				back.arrow = fararrows[i];
 				back.linetype = cd.linetype;
 				back.ori_src = cd.ori_dest;
 				back.ori_dest = cd.ori_src;

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using EvreMex;
 using EvreMex.Plugin.IdeaMap;
+using EvreMex.Plugin.IdeaMap.Properties;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -78,6 +79,11 @@ namespace EvreMexTests
 				Host.Click(copy, "tsLoad");
 				Host.Wait(() => !Host.Get<bool>(copy, "nowloading"));
 				Assert.Empty(EditTests.Diagrams(copy).Single().ConnectData);
+
+				Host.OnDialog(EvreMex.Plugin.Properties.Resources.str_Confirm, f => f.Controls.OfType<Button>().Single(b => b.Text == "Yes").PerformClick());
+				Host.Click(copy, "tsDelDB");
+				Assert.Empty(Host.Get<ToolStripComboBox>(copy, "tsCmbDataName").Items);
+				Assert.False(host.Main.Table.IFirebird.ExecCommand("SELECT NAME FROM CARD$IdeaMap").GetEnumerator().MoveNext());
 
 				names.Text = "";
 				string asked = null;
@@ -214,6 +220,15 @@ namespace EvreMexTests
 				Assert.Equal(2, EditTests.Diagrams(form).Count);
 				Host.Call(form, "ProcessDialogKey", Keys.Control | Keys.Y);
 				Assert.Empty(EditTests.Diagrams(form));
+
+				// F2 edits the selected label's text through the host's input dialog.
+				form.SelectedShapes.Add(EditTests.Labels(form)[0]);
+				Host.OnDialog(Resources.strModifyText, f => {
+					f.Controls.OfType<TextBox>().Single().Text = "edited";
+					f.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+				});
+				Host.Call(form, "ProcessDialogKey", Keys.F2);
+				Assert.Equal("edited", EditTests.Labels(form)[0].Text);
 			}
 		}
 	}
