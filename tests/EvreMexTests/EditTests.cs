@@ -56,7 +56,7 @@ namespace EvreMexTests
 				Drop(form, LabelType.Ellipse, new Point(500, 300));
 				Assert.Equal(new RectangleF(420, 260, 160, 80), Labels(form)[0].Bounds);
 				Assert.Equal(LabelType.Ellipse, Labels(form)[0].Type);
-				Assert.Equal(4, form.SelectedShapes.Count + 3);
+				Assert.Same(Labels(form)[0], form.SelectedShapes.Single());
 			}
 		}
 
