@@ -163,12 +163,9 @@ namespace EvreMex.Plugin.IdeaMap
 			set{ image = value; }
 		}
 		/// <summary>
-		/// After the outline is drawn, bounds is shrunk to the area inside the shape, then split
-		/// between the picture on the left and the text on the right.
+		/// The area inside the outline of a box drawn in bounds, where the picture and the text go.
 		/// </summary>
-		public void Draw(Graphics g, RectangleF bounds, DrawStyle drawstyle){
-			DiagramDraw.Draw(g, bounds, type, drawstyle, this.bgcolor, this.lncolor);
-			if(bounds.Width <= 0 || bounds.Height <= 0) return;
+		public RectangleF GetInnerBounds(RectangleF bounds){
 			if(type == DiagramType.Capsule){
 				// 0.293 is about 1 - 1/sqrt(2), the inset at which a 45-degree point on the end
 				// circle meets the inner box; for a height of 40, rx = 20 and adj = 5.
@@ -200,16 +197,33 @@ namespace EvreMex.Plugin.IdeaMap
 			}else{
 				bounds.Inflate(-3, -3);	
 			}
+			return bounds;
+		}
+		/// <summary>
+		/// Splits the inner bounds between the picture strip on the left, where thumb is the image's
+		/// place, and the text area on the right, which is returned. The strip is at most as wide as
+		/// the box is tall and never wider than the image itself.
+		/// </summary>
+		public RectangleF SplitPicture(RectangleF bounds, out RectangleF thumb){
+			float zoom = (float)Math.Min(bounds.Height, image.Size.Width);
+			RectangleF rect = new RectangleF(bounds.Left, bounds.Top, zoom, bounds.Height);
+			thumb = Tool.GraphicUtility.GetThumbnailRect(Rectangle.Round(rect), image.Size);
+			return new RectangleF(rect.Right + 1, bounds.Top, bounds.Width - rect.Width - 1, bounds.Height);
+		}
+		/// <summary>
+		/// After the outline is drawn, bounds is shrunk to the area inside the shape, then split
+		/// between the picture on the left and the text on the right.
+		/// </summary>
+		public void Draw(Graphics g, RectangleF bounds, DrawStyle drawstyle){
+			DiagramDraw.Draw(g, bounds, type, drawstyle, this.bgcolor, this.lncolor);
+			if(bounds.Width <= 0 || bounds.Height <= 0) return;
+			bounds = GetInnerBounds(bounds);
 			if(bounds.Width <= 0 || bounds.Height <= 0) return;
 			if(image != null){
-				// The picture strip is at most as wide as the box is tall and never wider than the
-				// image itself.
-				float zoom = (float)Math.Min(bounds.Height, image.Size.Width);
-				RectangleF rect = new RectangleF(bounds.Left, bounds.Top, zoom, bounds.Height);
-				RectangleF thumb = Tool.GraphicUtility.GetThumbnailRect(Rectangle.Round(rect), image.Size);
+				RectangleF thumb;
+				bounds = SplitPicture(bounds, out thumb);
 				g.DrawImage(image, thumb, new RectangleF(0, 0, image.Width, image.Height), 
 					GraphicsUnit.Pixel);
-				bounds = new RectangleF(rect.Right + 1, bounds.Top, bounds.Width - rect.Width - 1, bounds.Height);
 			}
 			if(bounds.Width <= 0 || bounds.Height <= 0) return;
 			if(!string.IsNullOrEmpty((this.text)) && bounds.Height >= 1) {
@@ -304,6 +318,10 @@ namespace EvreMex.Plugin.IdeaMap
 				}
 			}
 			return fst;
+		}
+		// The links follow the box when it is aligned, sized or adjusted.
+		protected override void OnBoundsChanged(){
+			UpdateShapeConnectLine();
 		}
 		/// <summary>
 		/// Rebuilds both entries of every link: Snap lines get a routed path, other lines a

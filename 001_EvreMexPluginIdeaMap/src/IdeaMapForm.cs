@@ -83,6 +83,8 @@ namespace EvreMex.Plugin.IdeaMap
 			}
 			tsZoom.SelectedIndex = 0;
 			tsTxtIndex.Text = table.MinNumber.ToString();
+			// Mono sizes a ToolStripTextBox from its text; the hosted box keeps the designer's width.
+			tsTxtIndex.TextBox.MinimumSize = new Size(60, 0);
 
 			cs_fg = new ColorSelector(tsFGColor);
 			cs_bg = new ColorSelector(tsBGColor);
@@ -176,6 +178,9 @@ namespace EvreMex.Plugin.IdeaMap
 					RectangleF region = GetDrawRegion();
 					Bitmap bmp = new Bitmap((int)region.Width, (int)region.Height);
 					Graphics g = Graphics.FromImage(bmp);
+					// Formats without transparency get a white background; PNG keeps its transparent one.
+					if(ext == ".bmp" || ext == ".gif" || ext == ".jpg" || ext == ".jpeg")
+						g.Clear(Color.White);
 					Matrix matrix = new Matrix();
 					// Shifting by the region origin maps the top left of the drawn area to the
 					// bitmap's 0,0.
@@ -277,8 +282,9 @@ namespace EvreMex.Plugin.IdeaMap
 		public void ReceiveCard(int[] index)
 		{
 			shape_sel.Clear();
-			int x = hsb.Value;
-			int y = vsb.Value;
+			Point pt = PointToCanvas(canvas_rect.Location);
+			int x = pt.X;
+			int y = pt.Y;
 			int cnt = index.Length;
 			// Each received card is offset 5 units from the last, in a cascade, and clamped so a
 			// 100 x 50 shape stays inside the canvas.
@@ -300,19 +306,19 @@ namespace EvreMex.Plugin.IdeaMap
 			if(ftable != table)
 				return;
 
-			// For Modify the shape's title and thumbnail are reloaded. For Delete the shape and
-			// all links to it are removed and history is cleared, since saved steps may refer to
-			// the removed shape.
+			// For Modify each box of the card has its title and thumbnail reloaded. For Delete each
+			// box and all links to it are removed and history is cleared, since saved steps may
+			// refer to a removed shape.
 			if(type == UpdateType.Delete || type == UpdateType.Modify) {
 				int index = (int)param[0];
-				foreach(DiagramShape ds in diagram_list) {
+				foreach(DiagramShape ds in diagram_list.ToArray()) {
 					if(ds.Index != index)
 						continue;
 
 					if(type == UpdateType.Modify) {
 						UpdateIndex(table, ds, index);
 						Invalidate();
-						break;
+						continue;
 					}
 					foreach(KeyValuePair<DiagramShape, ConnectData> kvp in ds.ConnectData) {
 						kvp.Key.ConnectData.Remove(ds);
@@ -329,7 +335,6 @@ namespace EvreMex.Plugin.IdeaMap
 						UpdateUndoRedoButton();
 						Invalidate();
 					});
-					break;
 				}
 			}
 		}
@@ -782,12 +787,13 @@ namespace EvreMex.Plugin.IdeaMap
 		public void AppendLabel(LabelType type, Rectangle bound)
 		{
 			if(bound.IsEmpty) {
-				bound = new Rectangle(hsb.Value + grid_side, vsb.Value + grid_side, 160, 80);
+				Point pt = PointToCanvas(canvas_rect.Location);
+				bound = new Rectangle(pt.X + grid_side, pt.Y + grid_side, 160, 80);
 			}
 			LabelShape ls = new LabelShape();
 			ls.Type = type;
 			ls.Bounds = bound;
-			ls.FontName = tsFontName.SelectedText;
+			ls.FontName = tsFontName.Text;
 			label_list.Add(ls);
 			ls.Adjust(canvas_side, tsAdjustGrid.Checked, grid_side);
 			shape_sel.Add(ls);
@@ -817,7 +823,8 @@ namespace EvreMex.Plugin.IdeaMap
 		public void AppendDiagram(DiagramType type, Rectangle bound)
 		{
 			if(bound.IsEmpty) {
-				bound = new Rectangle(hsb.Value + grid_side, vsb.Value + grid_side, 100, 50);
+				Point pt = PointToCanvas(canvas_rect.Location);
+				bound = new Rectangle(pt.X + grid_side, pt.Y + grid_side, 100, 50);
 			}
 			int index;
 			// The card number comes from the index box; an unparsable entry falls back to the
@@ -839,7 +846,7 @@ namespace EvreMex.Plugin.IdeaMap
 				return;
 			}
 
-			DiagramShape s = new DiagramShape(type, bound, tsFontName.SelectedText);
+			DiagramShape s = new DiagramShape(type, bound, tsFontName.Text);
 			UpdateIndex(this.table, s, index);
 			diagram_list.Add(s);
 			s.Adjust(canvas_side, tsAdjustGrid.Checked, grid_side);
@@ -1119,14 +1126,15 @@ namespace EvreMex.Plugin.IdeaMap
 
 			Point pt = e.Location;
 			if(Capture) {
-				// The mouse delta is turned into canvas units. For example, a 10-pixel move at 0.5
-				// zoom becomes 20 units.
+				// The mouse delta is turned into canvas units for the shapes. For example, a
+				// 10-pixel move at 0.5 zoom becomes 20 units. Panning takes it in pixels, as the
+				// scroll values are.
 				int	xx = pt.X - mpos.X;
 				int yy = pt.Y - mpos.Y;
 				xx = (int)(xx / zoom_rate);
 				yy = (int)(yy / zoom_rate);
 				if(edittype == ShapePointType.None) {
-					int	h = hsb.Value - xx;
+					int	h = hsb.Value - (pt.X - mpos.X);
 					if(h < hsb.Minimum) {
 						h = hsb.Minimum;
 					}
@@ -1135,7 +1143,7 @@ namespace EvreMex.Plugin.IdeaMap
 					}
 					hsb.Value = h;
 
-					int	v = vsb.Value - yy;
+					int	v = vsb.Value - (pt.Y - mpos.Y);
 					if(v < vsb.Minimum) {
 						v = vsb.Minimum;
 					}
@@ -1601,6 +1609,7 @@ namespace EvreMex.Plugin.IdeaMap
 					label_list.Add(l);
 				}
 			}
+			UpdateShapeCache();
 			Invalidate();
 		}
 
@@ -1619,6 +1628,7 @@ namespace EvreMex.Plugin.IdeaMap
 					label_list.Insert(0, l);
 				}
 			}
+			UpdateShapeCache();
 			Invalidate();
 		}
 
@@ -1670,6 +1680,7 @@ namespace EvreMex.Plugin.IdeaMap
 					}
 				}
 			}
+			UpdateShapeCache();
 			Invalidate();
 		}
 
@@ -1702,6 +1713,7 @@ namespace EvreMex.Plugin.IdeaMap
 					}
 				}
 			}
+			UpdateShapeCache();
 			Invalidate();
 		}
 
@@ -2347,79 +2359,83 @@ namespace EvreMex.Plugin.IdeaMap
 			// Shortcuts go through the shared shortcut table by name, so the keys follow user
 			// settings; names not listed fall through to normal dialog key handling.
 			string	name = IdeaMap.util.GetShortcutTypeName((Shortcut)(keyData | ModifierKeys));
+			ToolStripItem	item;
 			switch(name) {
 			case "Delete":
-				tsDelete.PerformClick();
+				item = tsDelete;
 				break;
 			case "Open":
-				tsLoad.PerformClick();
+				item = tsLoad;
 				break;
 			case "Save":
-				tsSave.PerformClick();
+				item = tsSave;
 				break;
 			case "JustifyBottom":
-				tsAlignBottom.PerformClick();
+				item = tsAlignBottom;
 				break;
 			case "JustifyCenter":
-				tsAlignCenter.PerformClick();
+				item = tsAlignCenter;
 				break;
 			case "JustifyHeight":
-				tsSizeHeight.PerformClick();
+				item = tsSizeHeight;
 				break;
 			case "JustifyLeft":
-				tsAlignLeft.PerformClick();
+				item = tsAlignLeft;
 				break;
 			case "JustifyMiddle":
-				tsAlignVCenter.PerformClick();
+				item = tsAlignVCenter;
 				break;
 			case "JustifyRight":
-				tsAlignRight.PerformClick();
+				item = tsAlignRight;
 				break;
 			case "JustifySize":
-				tsSizeBoth.PerformClick();
+				item = tsSizeBoth;
 				break;
 			case "JustifyTop":
-				tsAlignTop.PerformClick();
+				item = tsAlignTop;
 				break;
 			case "JustifyWidth":
-				tsSizeWidth.PerformClick();
+				item = tsSizeWidth;
 				break;
 			case "Undo":
-				tsUndo.PerformClick();
+				item = tsUndo;
 				break;
 			case "Redo":
-				tsRedo.PerformClick();
+				item = tsRedo;
 				break;
 			case "ShorGrid":
-				tsShowGrid.PerformClick();
+				item = tsShowGrid;
 				break;
 			case "AdjustGrid":
-				tsAdjustGrid.PerformClick();
+				item = tsAdjustGrid;
 				break;
 			case "Extra1":
-				tsZoomOut.PerformClick();
+				item = tsZoomOut;
 				break;
 			case "Extra2":
-				tsZoomIn.PerformClick();
+				item = tsZoomIn;
 				break;
 			case "Extra3":
-				cmMoveFront.PerformClick();
+				item = cmMoveFront;
 				break;
 			case "Extra4":
-				cmMoveForword.PerformClick();
+				item = cmMoveForword;
 				break;
 			case "Extra5":
-				cmMoveBack.PerformClick();
+				item = cmMoveBack;
 				break;
 			case "Extra6":
-				cmMoveBackword.PerformClick();
+				item = cmMoveBackword;
 				break;
 			case "Extra7":
-				cmModifyText.PerformClick();
+				item = cmModifyText;
 				break;
 			default:
 				return base.ProcessDialogKey(keyData);
 			}
+			// A disabled item's shortcut does nothing, as on .NET; Mono's PerformClick would run it.
+			if(item.Enabled)
+				item.PerformClick();
 			return true;
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Security;
@@ -162,7 +163,8 @@ namespace EvreMex.Plugin.IdeaMap
 			svg.Append("</g>\n");
 		}
 		/// <summary>
-		/// A box in DiagramDraw's outlines, with its card title in the middle.
+		/// A box in DiagramDraw's outlines, with its card's picture and title where DiagramShape.Draw
+		/// puts them; the picture goes in as PNG data.
 		/// </summary>
 		private void WriteDiagram(DiagramShape ds){
 			RectangleF r = ds.Bounds;
@@ -189,9 +191,17 @@ namespace EvreMex.Plugin.IdeaMap
 					Append("<rect x=\"{0}\" y=\"{1}\" width=\"{2}\" height=\"{3}\" {4}/>\n", r.Left, r.Top, r.Width, r.Height, style);
 					break;
 			}
-			RectangleF tb = r;
-			tb.Inflate(-3, -3);
-			WriteText(ds.Text, tb, tb.Height*0.8f, ds.FontName, ds.FGColor);
+			RectangleF tb = ds.GetInnerBounds(r);
+			if(ds.Image != null && tb.Width > 0 && tb.Height > 0){
+				RectangleF thumb;
+				tb = ds.SplitPicture(tb, out thumb);
+				MemoryStream png = new MemoryStream();
+				ds.Image.Save(png, ImageFormat.Png);
+				Append("<image x=\"{0}\" y=\"{1}\" width=\"{2}\" height=\"{3}\" preserveAspectRatio=\"none\" href=\"data:image/png;base64,{4}\"/>\n",
+					thumb.Left, thumb.Top, thumb.Width, thumb.Height, Convert.ToBase64String(png.ToArray()));
+			}
+			if(tb.Width > 0)
+				WriteText(ds.Text, tb, tb.Height*0.8f, ds.FontName, ds.FGColor);
 		}
 	}
 }

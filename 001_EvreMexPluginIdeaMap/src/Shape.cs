@@ -110,24 +110,36 @@ namespace EvreMex.Plugin.IdeaMap
 			rect.Height = Math.Min(rect.Height, side);
 			rect.X = Math.Max(0, Math.Min(rect.X, side-rect.Width));
 			rect.Y = Math.Max(0, Math.Min(rect.Y, side-rect.Height));
+			OnBoundsChanged();
+		}
+		/// <summary>
+		/// Called when Adjust, an align or a same-size edit has changed the bounds.
+		/// </summary>
+		protected virtual void OnBoundsChanged(){
 		}
 		public void SetLeft(float x){
 			rect.X = x;
+			OnBoundsChanged();
 		}
 		public void SetRight(float x){
 			rect.X = x-rect.Width;
+			OnBoundsChanged();
 		}
 		public void SetTop(float y){
 			rect.Y = y;
+			OnBoundsChanged();
 		}
 		public void SetBottom(float y){
 			rect.Y = y-rect.Height;
+			OnBoundsChanged();
 		}
 		public void SetWidth(float w){
 			rect.Width = w;
+			OnBoundsChanged();
 		}
 		public void SetHeight(float h){
 			rect.Height = h;
+			OnBoundsChanged();
 		}
 	}
 }

@@ -64,7 +64,6 @@ namespace EvreMex
 			Controls.Add(statusbar);
 			Controls.Add(menu);
 			MainMenuStrip = menu;
-			MdiChildActivate += delegate { ShowStrips(ActiveMdiChild as IVVForm); };
 		}
 
 		public CardTable Table { get { return table; } }
@@ -75,7 +74,7 @@ namespace EvreMex
 		}
 
 		/// <summary>The active form's tool strips are shown at the top of this window, its status strip at the bottom.</summary>
-		private void ShowStrips(IVVForm form)
+		internal void ShowStrips(IVVForm form)
 		{
 			strips.Controls.Clear();
 			statusbar.Controls.Clear();

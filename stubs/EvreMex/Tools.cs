@@ -107,13 +107,16 @@ namespace EvreMex.Tool
 			button.DropDown = this;
 		}
 
+		/// <summary>The choice is set here, before the drop-down closes: Mono runs the item's own Click after the button's DropDownClosed.</summary>
+		protected override void OnItemClicked(ToolStripItemClickedEventArgs e)
+		{
+			SelectColor = (Color)e.ClickedItem.Tag;
+			base.OnItemClicked(e);
+		}
+
 		private ToolStripMenuItem AddColor(string text, Image swatch, Color color)
 		{
-			ToolStripMenuItem item = new ToolStripMenuItem(text, swatch);
-			item.Click += delegate {
-				SelectColor = color;
-				Close();
-			};
+			ToolStripMenuItem item = new ToolStripMenuItem(text, swatch) { Tag = color };
 			Items.Add(item);
 			return item;
 		}
@@ -147,7 +150,13 @@ namespace EvreMex.Plugin
 			IVVForm form = plugin.CreateForm(node, table);
 			node.Tag = form;
 			Form f = (Form)form;
-			f.FormClosed += delegate { node.Remove(); };
+			// Mono raises no MdiChildActivate when a title bar is clicked or the active child closes.
+			MainForm main = (MainForm)FormUtility.MainForm;
+			f.Activated += delegate { main.ShowStrips(form); };
+			f.FormClosed += delegate {
+				node.Remove();
+				main.ShowStrips(main.ActiveMdiChild != f ? main.ActiveMdiChild as IVVForm : null);
+			};
 			f.MdiParent = FormUtility.MainForm;
 			f.Show();
 			return form;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using EvreMex.Plugin.IdeaMap;
-using EvreMex.Tool;
 using Xunit;
 
 namespace EvreMexTests
@@ -25,6 +24,18 @@ namespace EvreMexTests
 		internal static void Link(IdeaMapForm form)
 		{
 			Host.Drag(form, new Point(202, 125), new Point(396, 125));
+		}
+
+		/// <summary>Opens the colour button's drop-down and clicks the entry named color with the mouse.</summary>
+		static void PickColor(IdeaMapForm form, string button, string color)
+		{
+			ToolStripDropDownButton picker = Host.Get<ToolStripDropDownButton>(form, button);
+			picker.ShowDropDown();
+			Rectangle item = picker.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == color).Bounds;
+			int x = item.X + item.Width / 2, y = item.Y + item.Height / 2;
+			Host.Call(picker.DropDown, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, x, y, 0));
+			Host.Call(picker.DropDown, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+			Host.Call(picker.DropDown, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
 		}
 
 		static void Drop(IdeaMapForm form, object kind, Point client)
@@ -139,30 +150,31 @@ namespace EvreMexTests
 				DiagramShape a = Box(form, 100, 100), b = Box(form, 150, 300);
 				form.AppendLabel(LabelType.Box, new Rectangle(500, 500, 160, 80));
 				form.SelectedShapes.Clear();
+				Host.Drag(form, new Point(202, 125), new Point(146, 325));
 				form.SelectedShapes.Add(a);
 				form.SelectedShapes.Add(b);
 				Host.Get<ToolStripComboBox>(form, "tsFontName").SelectedIndex = 2;
 				Assert.Equal(Shape.Serif, b.FontName);
 
-				ToolStripDropDownButton fill = Host.Get<ToolStripDropDownButton>(form, "tsBGColor");
-				ColorSelector selector = Host.Get<ColorSelector>(form, "cs_bg");
-				Host.Call(form, "OnColorOpning", fill, EventArgs.Empty);
-				selector.SelectColor = Color.Red;
-				Host.Call(form, "OnColorClosed", fill, EventArgs.Empty);
+				PickColor(form, "tsBGColor", "Red");
 				Assert.Equal(Color.Red, a.BGColor);
-				// The reset entry makes the fill transparent.
-				Host.Call(form, "OnColorOpning", fill, EventArgs.Empty);
-				selector.SelectColor = SystemColors.WindowText;
-				Host.Call(form, "OnColorClosed", fill, EventArgs.Empty);
+				// The reset entry makes the fill transparent; undo brings the colour back.
+				PickColor(form, "tsBGColor", "Transparent");
 				Assert.Equal(Color.Transparent, b.BGColor);
+				Host.Click(form, "tsUndo");
+				Assert.Equal(Color.Red, b.BGColor);
 
+				form.SelectedShapes.Add(a);
+				form.SelectedShapes.Add(b);
 				Host.Click(form, "tsAlignLeft");
 				Assert.Equal(100, b.Bounds.Left);
+				// The link's end follows the moved box.
+				Assert.Equal(new Point(100, 325), a.ConnectData[b].linecashe.Last());
 				b.SetWidth(60);
 				Host.Click(form, "tsSizeWidth");
 				Assert.Equal(a.Bounds.Width, b.Bounds.Width);
 
-				// Bring to front on a mixed selection: each shape within its own list.
+				// Bring forward on a mixed selection: each shape within its own list.
 				Box(form, 120, 110);
 				form.SelectedShapes.Clear();
 				form.SelectedShapes.Add(a);
@@ -181,10 +193,7 @@ namespace EvreMexTests
 				a.FGColor = Color.Black;
 				ShapeHistory history = Host.Get<ShapeHistory>(form, "history");
 				history.Clear();
-				ToolStripDropDownButton text = Host.Get<ToolStripDropDownButton>(form, "tsFGColor");
-				Host.Call(form, "OnColorOpning", text, EventArgs.Empty);
-				Host.Get<ColorSelector>(form, "cs_fg").SelectColor = SystemColors.WindowText;
-				Host.Call(form, "OnColorClosed", text, EventArgs.Empty);
+				PickColor(form, "tsFGColor", "Default");
 				Assert.False(history.CanUndo);
 			}
 		}

@@ -104,6 +104,9 @@ namespace EvreMexTests
 				Host.Click(form, "tsLoad");
 				Host.Wait(() => !Host.Get<bool>(form, "nowloading"));
 				Assert.False(Host.Get<ToolStripButton>(form, "tsSave").Enabled);
+				// Nor with the shortcut of the disabled Save.
+				Host.Call(form, "ProcessDialogKey", Keys.Control | Keys.S);
+				Assert.False(host.Main.Table.IFirebird.ExistTable("CARD$IdeaMap"));
 			}
 		}
 
@@ -122,6 +125,9 @@ namespace EvreMexTests
 					Assert.Equal(Size.Truncate(region.Size), bmp.Size);
 					Color c = bmp.GetPixel((int)(110 - region.Left), (int)(140 - region.Top));
 					Assert.True(c.B > 200 && c.R < 60, c.ToString());
+					// A white background, and the black link on it.
+					Assert.True(bmp.GetPixel(1, 1).GetBrightness() > 0.95f, bmp.GetPixel(1, 1).ToString());
+					Assert.True(bmp.GetPixel((int)(300 - region.Left), (int)(125 - region.Top)).GetBrightness() < 0.5f);
 				}
 
 				string svg = Path.Combine(host.Dir, "map.svg");
@@ -131,6 +137,11 @@ namespace EvreMexTests
 				XElement root = XDocument.Load(svg).Root;
 				Assert.Equal(2, root.Elements(ns + "rect").Count());
 				Assert.Equal(new[] { "note", "Apple", "Banana" }, root.Descendants(ns + "text").Select(t => t.Value));
+				// Apple's thumbnail in the strip at the box's left, its title in the rest.
+				XElement image = root.Element(ns + "image");
+				Assert.Equal(new[] { "103", "120", "20", "10" }, new[] { "x", "y", "width", "height" }.Select(a => image.Attribute(a).Value));
+				Assert.StartsWith("data:image/png;base64,", image.Attribute("href").Value);
+				Assert.Equal("160.5", root.Descendants(ns + "text").ElementAt(1).Attribute("x").Value);
 				Assert.Single(root.Elements(ns + "polyline"));
 				Assert.Equal(2, root.Elements(ns + "polygon").Count());
 				Assert.Equal("rotate(30 180 340)", root.Element(ns + "g").Attribute("transform").Value);
@@ -220,6 +231,8 @@ namespace EvreMexTests
 				Assert.Equal(2, EditTests.Diagrams(form).Count);
 				Host.Call(form, "ProcessDialogKey", Keys.Control | Keys.Y);
 				Assert.Empty(EditTests.Diagrams(form));
+				// Same Size is off with nothing selected, and so is its shortcut.
+				Host.Call(form, "ProcessDialogKey", Keys.Control | Keys.Shift | Keys.S);
 
 				// F2 edits the selected label's text through the host's input dialog.
 				form.SelectedShapes.Add(EditTests.Labels(form)[0]);
