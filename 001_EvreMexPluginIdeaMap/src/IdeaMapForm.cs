@@ -2433,8 +2433,12 @@ namespace EvreMex.Plugin.IdeaMap
 			default:
 				return base.ProcessDialogKey(keyData);
 			}
-			// A disabled item's shortcut does nothing, as on .NET; Mono's PerformClick would run it.
-			if(item.Enabled)
+			// Context menu items follow the menu's own rule, as when it opens.
+			CancelEventArgs	ce = new CancelEventArgs();
+			if(item.Owner == cmenu)
+				OnCMenuOpening(cmenu, ce);
+			// A disabled or hidden item's shortcut does nothing, as on .NET; Mono's PerformClick would run it.
+			if(!ce.Cancel && item.Enabled && item.Available)
 				item.PerformClick();
 			return true;
 		}

@@ -234,6 +234,13 @@ namespace EvreMexTests
 				// Same Size is off with nothing selected, and so is its shortcut.
 				Host.Call(form, "ProcessDialogKey", Keys.Control | Keys.Shift | Keys.S);
 
+				// F2 does nothing with a box selected: the context menu hides Edit Text then.
+				Host.Call(form, "ProcessDialogKey", Keys.Control | Keys.Z);
+				form.SelectedShapes.Clear();
+				form.SelectedShapes.Add(EditTests.Diagrams(form)[0]);
+				Host.Call(form, "ProcessDialogKey", Keys.F2);
+				form.SelectedShapes.Clear();
+
 				// F2 edits the selected label's text through the host's input dialog.
 				form.SelectedShapes.Add(EditTests.Labels(form)[0]);
 				Host.OnDialog(Resources.strModifyText, f => {
