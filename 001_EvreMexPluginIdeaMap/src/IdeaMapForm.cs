@@ -172,30 +172,9 @@ namespace EvreMex.Plugin.IdeaMap
 				string ext = Path.GetExtension(dlg.FileName).ToLower();
 				if(ext == ".svg") {
 					SVGExport svg = new SVGExport(label_list, diagram_list);
-					svg.Export(dlg.FileName);
+					svg.Export(dlg.FileName, GetDrawRegion());
 				}
 				else {
-					RectangleF region = GetDrawRegion();
-					Bitmap bmp = new Bitmap((int)region.Width, (int)region.Height);
-					Graphics g = Graphics.FromImage(bmp);
-					// Formats without transparency get a white background; PNG keeps its transparent one.
-					if(ext == ".bmp" || ext == ".gif" || ext == ".jpg" || ext == ".jpeg")
-						g.Clear(Color.White);
-					Matrix matrix = new Matrix();
-					// Shifting by the region origin maps the top left of the drawn area to the
-					// bitmap's 0,0.
-					matrix.Translate(-(int)region.Left, -(int)region.Top);
-					g.Transform = matrix;
-					g.SmoothingMode = SmoothingMode.AntiAlias;
-					foreach(LabelShape ls in label_list) {
-						ls.Draw(g, ls.Bounds, false);
-					}
-					DrawConnectLines(g);
-					foreach(DiagramShape ds in diagram_list) {
-						ds.Draw(g, ds.Bounds, style);
-					}
-					g.Dispose();
-
 					ImageFormat format;
 					// The extension is matched in lower case, as in the SVG check above.
 					switch(ext) {
@@ -216,6 +195,27 @@ namespace EvreMex.Plugin.IdeaMap
 						format = ImageFormat.Png;
 						break;
 					}
+					RectangleF region = GetDrawRegion();
+					Bitmap bmp = new Bitmap((int)region.Width, (int)region.Height);
+					Graphics g = Graphics.FromImage(bmp);
+					// Formats without transparency get a white background; PNG keeps its transparent one.
+					if(!format.Equals(ImageFormat.Png))
+						g.Clear(Color.White);
+					Matrix matrix = new Matrix();
+					// Shifting by the region origin maps the top left of the drawn area to the
+					// bitmap's 0,0.
+					matrix.Translate(-(int)region.Left, -(int)region.Top);
+					g.Transform = matrix;
+					g.SmoothingMode = SmoothingMode.AntiAlias;
+					foreach(LabelShape ls in label_list) {
+						ls.Draw(g, ls.Bounds, false);
+					}
+					DrawConnectLines(g);
+					foreach(DiagramShape ds in diagram_list) {
+						ds.Draw(g, ds.Bounds, style);
+					}
+					g.Dispose();
+
 					bmp.Save(dlg.FileName, format);
 					bmp.Dispose();
 				}
@@ -1043,6 +1043,11 @@ namespace EvreMex.Plugin.IdeaMap
 
 		private void DrawConnectArrow(Graphics g, Point p1, Point p2)
 		{
+			g.FillPolygon(Brushes.Black, GetConnectArrow(p1, p2));
+		}
+
+		internal static PointF[] GetConnectArrow(Point p1, Point p2)
+		{
 			PointF	[]parray =
 				{
 					new PointF(0,0),
@@ -1057,7 +1062,7 @@ namespace EvreMex.Plugin.IdeaMap
 				float	y = (float)(Math.Cos(angle) * parray[i].Y + Math.Sin(angle) * parray[i].X);
 				parray[i] = new PointF(x + p2.X, y + p2.Y);
 			}
-			g.FillPolygon(Brushes.Black, parray);
+			return parray;
 		}
 
 		// 接続線の描画

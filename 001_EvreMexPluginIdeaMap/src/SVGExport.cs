@@ -10,8 +10,8 @@ using System.Text;
 namespace EvreMex.Plugin.IdeaMap
 {
 	/// <summary>
-	/// Writes the map as SVG: the same picture as the image export, over the same region (all
-	/// shapes with a 10-unit margin), labels first, then links, then boxes.
+	/// Writes the map as SVG: the same picture as the image export, over the same region, labels
+	/// first, then links, then boxes.
 	/// </summary>
 	public class SVGExport{
 		private List<LabelShape> label_list;
@@ -21,18 +21,10 @@ namespace EvreMex.Plugin.IdeaMap
 			this.label_list = label_list;
 			this.diagram_list = diagram_list;
 		}
-		public void Export(string file){
-			RectangleF region = RectangleF.Empty;
-			bool first = true;
-			foreach(DiagramShape ds in diagram_list){
-				region = first ? ds.Bounds : RectangleF.Union(region, ds.Bounds);
-				first = false;
-			}
-			foreach(LabelShape ls in label_list){
-				region = first ? ls.RotateBounds : RectangleF.Union(region, ls.RotateBounds);
-				first = false;
-			}
-			region.Inflate(10, 10);
+		/// <summary>
+		/// Writes the map over region, the area that IdeaMapForm.GetDrawRegion gives.
+		/// </summary>
+		public void Export(string file, RectangleF region){
 			svg.Length = 0;
 			Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"{0}\" height=\"{1}\" viewBox=\"{2} {3} {0} {1}\">\n",
 				region.Width, region.Height, region.Left, region.Top);
@@ -94,16 +86,10 @@ namespace EvreMex.Plugin.IdeaMap
 			Append("<polygon points=\"{0}\" {1}/>\n", sb.ToString().Trim(), style);
 		}
 		/// <summary>
-		/// The arrow head that IdeaMapForm draws: 8 long and 6 wide, its tip on p2.
+		/// The arrow head that IdeaMapForm draws, its tip on p2.
 		/// </summary>
 		private void WriteArrow(Point p1, Point p2){
-			double angle = Math.Atan2(p1.Y-p2.Y, p1.X-p2.X);
-			PointF[] head = { new PointF(0, 0), new PointF(8, 3), new PointF(8, -3) };
-			for(int i=0; i<3; i++){
-				head[i] = new PointF((float)(Math.Cos(angle)*head[i].X-Math.Sin(angle)*head[i].Y)+p2.X,
-					(float)(Math.Cos(angle)*head[i].Y+Math.Sin(angle)*head[i].X)+p2.Y);
-			}
-			WritePolygon("fill=\"#000000\"", head);
+			WritePolygon("fill=\"#000000\"", IdeaMapForm.GetConnectArrow(p1, p2));
 		}
 		/// <summary>
 		/// A label in LabelDraw's outlines, turned by its angle round its centre.

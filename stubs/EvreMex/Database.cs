@@ -23,7 +23,7 @@ namespace EvreMex
 
 		public bool ReadMember { get { return readmember; } }
 
-		public SqliteCommand Command(string sql, params object[] args)
+		private SqliteCommand Command(string sql, params object[] args)
 		{
 			SqliteCommand cmd = conn.CreateCommand();
 			cmd.CommandText = sql;
@@ -53,7 +53,12 @@ namespace EvreMex
 
 		public int ExecNonQuery(string sql)
 		{
-			using(SqliteCommand cmd = Command(sql)) {
+			return ExecNonQuery(sql, new object[0]);
+		}
+
+		public int ExecNonQuery(string sql, params object[] args)
+		{
+			using(SqliteCommand cmd = Command(sql, args)) {
 				return cmd.ExecuteNonQuery();
 			}
 		}
@@ -76,13 +81,8 @@ namespace EvreMex
 				if(cols[i] == key) keyvalue = values[i];
 			}
 			using(SqliteTransaction tr = conn.BeginTransaction()) {
-				using(SqliteCommand cmd = Command(string.Format("DELETE FROM {0} WHERE {1}=@p0", table, key), keyvalue)) {
-					cmd.ExecuteNonQuery();
-				}
-				using(SqliteCommand cmd = Command(string.Format("INSERT INTO {0} ({1}) VALUES ({2})",
-						table, string.Join(", ", cols), string.Join(", ", prms)), values)) {
-					cmd.ExecuteNonQuery();
-				}
+				ExecNonQuery(string.Format("DELETE FROM {0} WHERE {1}=@p0", table, key), keyvalue);
+				ExecNonQuery(string.Format("INSERT INTO {0} ({1}) VALUES ({2})", table, string.Join(", ", cols), string.Join(", ", prms)), values);
 				tr.Commit();
 			}
 		}
@@ -171,23 +171,17 @@ namespace EvreMex
 
 		public void AddCard(int number, string title, byte[] thumbnail)
 		{
-			using(var cmd = db.Command("INSERT OR REPLACE INTO " + name + " (NUM, TITLE, THUMB) VALUES (@p0, @p1, @p2)", number, title, thumbnail)) {
-				cmd.ExecuteNonQuery();
-			}
+			db.ExecNonQuery("INSERT OR REPLACE INTO " + name + " (NUM, TITLE, THUMB) VALUES (@p0, @p1, @p2)", number, title, thumbnail);
 		}
 
 		public void RenameCard(int number, string title)
 		{
-			using(var cmd = db.Command("UPDATE " + name + " SET TITLE=@p1 WHERE NUM=@p0", number, title)) {
-				cmd.ExecuteNonQuery();
-			}
+			db.ExecNonQuery("UPDATE " + name + " SET TITLE=@p1 WHERE NUM=@p0", number, title);
 		}
 
 		public void DeleteCard(int number)
 		{
-			using(var cmd = db.Command("DELETE FROM " + name + " WHERE NUM=@p0", number)) {
-				cmd.ExecuteNonQuery();
-			}
+			db.ExecNonQuery("DELETE FROM " + name + " WHERE NUM=@p0", number);
 		}
 	}
 }
