@@ -55,8 +55,9 @@ namespace RegIcon
                 // The extension key's default value names its type key. It must be read before the
                 // extension key is deleted, or the type key can no longer be found.
                 var extForRegistryName = key.GetValue(string.Empty) as string;
+                // A type key that is already gone does not keep the extension key.
                 if (!string.IsNullOrEmpty(extForRegistryName))
-                    Registry.ClassesRoot.DeleteSubKeyTree(extForRegistryName);
+                    Registry.ClassesRoot.DeleteSubKeyTree(extForRegistryName, false);
                 key.Close();
                 Registry.ClassesRoot.DeleteSubKey(ext);
             }
@@ -80,9 +81,9 @@ namespace RegIcon
                 key.Close();
 
                 key = Registry.ClassesRoot.CreateSubKey(name + "\\shell\\open\\command");
-                // Only %1 is quoted, so a file name with spaces reaches the program as one
-                // argument.
-                key.SetValue(String.Empty, path + " \"%1\"");
+                // The program path and %1 are both quoted, so paths with spaces reach the shell and
+                // the program whole.
+                key.SetValue(String.Empty, "\"" + path + "\" \"%1\"");
                 key.Close();
 
                 // The icon comes from this helper's own executable, not from path. pos is its icon

@@ -113,10 +113,10 @@ namespace EvreMexTests
 			try {
 				run("/regicon");
 				Assert.False(Directory.Exists(Path.Combine(registry, "ClassesRoot", ".vv")));
-				run("/regicon /opt/x/EvreMex.exe");
+				run("/regicon \"/opt/x y/EvreMex.exe\"");
 				for(int i = 0; i < 6; i++) {
 					Assert.Equal(types[i], value(exts[i]));
-					Assert.Equal("/opt/x/EvreMex.exe \"%1\"", value(types[i] + "/shell/open/command"));
+					Assert.Equal("\"/opt/x y/EvreMex.exe\" \"%1\"", value(types[i] + "/shell/open/command"));
 					Assert.Equal(exe + "," + i, value(types[i] + "/DefaultIcon"));
 				}
 				Assert.Equal("EvreMex Skin", value("EvreMexSkin"));
