@@ -246,6 +246,7 @@ namespace EvreMex.Plugin.IdeaMap
 				using (Font font = new Font(fontname2, (float)bounds.Height*0.8f, GraphicsUnit.Pixel)){
 					g.DrawString(this.text, font, foreBrush, bounds, strformat);
 				}
+				strformat.Dispose();
 				foreBrush.Dispose();
 			}
 		}

@@ -1739,6 +1739,7 @@ namespace EvreMex.Plugin.IdeaMap
 
 		private void tsAlignLeft_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	minx = float.MaxValue;
 			foreach(Shape s in shape_sel) {
 				minx = Math.Min(minx, s.Bounds.Left);
@@ -1746,11 +1747,13 @@ namespace EvreMex.Plugin.IdeaMap
 			foreach(Shape s in shape_sel) {
 				s.SetLeft(minx);
 			}
+			AppendSelectionStep();
 			Invalidate();
 		}
 
 		private void tsAlignCenter_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	minx = float.MaxValue;
 			float	maxx = float.MinValue;
 			foreach(Shape s in shape_sel) {
@@ -1761,11 +1764,13 @@ namespace EvreMex.Plugin.IdeaMap
 			foreach(Shape s in shape_sel) {
 				s.SetLeft(center - s.Bounds.Width / 2);
 			}
+			AppendSelectionStep();
 			Invalidate();
 		}
 
 		private void tsAlignRight_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	maxx = float.MinValue;
 			foreach(Shape s in shape_sel) {
 				maxx = Math.Max(maxx, s.Bounds.Right);
@@ -1773,11 +1778,13 @@ namespace EvreMex.Plugin.IdeaMap
 			foreach(Shape s in shape_sel) {
 				s.SetRight(maxx);
 			}
+			AppendSelectionStep();
 			Invalidate();
 		}
 
 		private void tsAlignTop_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	miny = float.MaxValue;
 			foreach(Shape s in shape_sel) {
 				miny = Math.Min(miny, s.Bounds.Top);
@@ -1785,11 +1792,13 @@ namespace EvreMex.Plugin.IdeaMap
 			foreach(Shape s in shape_sel) {
 				s.SetTop(miny);
 			}
+			AppendSelectionStep();
 			Invalidate();
 		}
 
 		private void tsAlignVCenter_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	miny = float.MaxValue;
 			float	maxy = float.MinValue;
 			foreach(Shape s in shape_sel) {
@@ -1800,11 +1809,13 @@ namespace EvreMex.Plugin.IdeaMap
 			foreach(Shape s in shape_sel) {
 				s.SetTop(center - s.Bounds.Height / 2);
 			}
+			AppendSelectionStep();
 			Invalidate();
 		}
 
 		private void tsAlignBottom_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	maxy = float.MinValue;
 			foreach(Shape s in shape_sel) {
 				maxy = Math.Max(maxy, s.Bounds.Bottom);
@@ -1812,7 +1823,41 @@ namespace EvreMex.Plugin.IdeaMap
 			foreach(Shape s in shape_sel) {
 				s.SetBottom(maxy);
 			}
+			AppendSelectionStep();
 			Invalidate();
+		}
+
+		/// <summary>
+		/// Snapshots the selection before an align or size, as mouse-down does before a move.
+		/// </summary>
+		private void SnapshotSelection()
+		{
+			hist_before = new Dictionary<Shape, ShapeData>();
+			foreach(Shape s in shape_sel) {
+				if(s is DiagramShape)
+					hist_before.Add(s, new DiagramData((DiagramShape)s));
+				else
+					hist_before.Add(s, new LabelData((LabelShape)s));
+			}
+		}
+
+		/// <summary>
+		/// Records the undo step of an align or size, holding the shapes whose bounds it changed.
+		/// </summary>
+		private void AppendSelectionStep()
+		{
+			Dictionary<Shape, ShapeDataBF> shlist = new Dictionary<Shape, ShapeDataBF>();
+			foreach(Shape s in shape_sel) {
+				if(s.Bounds == hist_before[s].rect)
+					continue;
+				if(s is DiagramShape)
+					shlist.Add(s, new ShapeDataBF(0, hist_before[s], new DiagramData((DiagramShape)s)));
+				else
+					shlist.Add(s, new ShapeDataBF(0, hist_before[s], new LabelData((LabelShape)s)));
+			}
+			history.Append(shlist);
+			hist_before.Clear();
+			UpdateUndoRedoButton();
 		}
 
 		/// <summary>
@@ -1831,6 +1876,7 @@ namespace EvreMex.Plugin.IdeaMap
 
 		private void tsSizeBoth_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	width, height;
 			width = GetLastSelectedShape().Bounds.Width;
 			height = GetLastSelectedShape().Bounds.Height;
@@ -1839,28 +1885,33 @@ namespace EvreMex.Plugin.IdeaMap
 				s.SetHeight(height);
 				s.Adjust(canvas_side, tsAdjustGrid.Checked, grid_side);
 			}
+			AppendSelectionStep();
 			Invalidate();
 		}
 
 		private void tsSizeWidth_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	width;
 			width = GetLastSelectedShape().Bounds.Width;
 			foreach(Shape s in shape_sel) {
 				s.SetWidth(width);
 				s.Adjust(canvas_side, tsAdjustGrid.Checked, grid_side);
 			}
+			AppendSelectionStep();
 			Invalidate();
 		}
 
 		private void tsSizeHeight_Click(object sender, EventArgs e)
 		{
+			SnapshotSelection();
 			float	height;
 			height = GetLastSelectedShape().Bounds.Height;
 			foreach(Shape s in shape_sel) {
 				s.SetHeight(height);
 				s.Adjust(canvas_side, tsAdjustGrid.Checked, grid_side);
 			}
+			AppendSelectionStep();
 			Invalidate();
 		}
 
@@ -2156,9 +2207,12 @@ namespace EvreMex.Plugin.IdeaMap
 
 		private void OnCompleteLoadMap(object sender, RunWorkerCompletedEventArgs e)
 		{
+			// A cancelled load leaves the form to the close or the load that cancelled it.
+			if(e.Cancelled)
+				return;
 			// A successful load returns the map name as the result, which becomes the tree node
-			// text and window title.
-			if(e.Result is string && Tag is TreeNode) {
+			// text and window title; a failed one has no result.
+			if(e.Error == null && e.Result is string && Tag is TreeNode) {
 				((TreeNode)Tag).Text = (string)e.Result;
 				Text = Properties.Resources.strPluginName + " - " + (string)e.Result;
 			}
@@ -2172,7 +2226,10 @@ namespace EvreMex.Plugin.IdeaMap
 			ChangeZoomRate();
 			UpdateUndoRedoButton();
 			Invalidate();
-			if(e.Result == null) {
+			if(e.Error != null) {
+				MessageBox.Show(this, e.Error.Message, EvreMex.Plugin.Properties.Resources.str_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+			else if(e.Result == null) {
 				MessageBox.Show(this, Properties.Resources.strNoData, EvreMex.Plugin.Properties.Resources.str_Information, MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
 		}
@@ -2202,8 +2259,7 @@ namespace EvreMex.Plugin.IdeaMap
 						body = ht[MM_DATA] as byte[];
 					}
 				}
-				catch(Exception) {
-				}
+				// A failed query reaches OnCompleteLoadMap as the load's error.
 				finally {
 					if(data != null) {
 						data.Close();
@@ -2232,9 +2288,10 @@ namespace EvreMex.Plugin.IdeaMap
 			DiagramShape[]		dline = new DiagramShape[dgnum];
 			TempConnectData[][]	cline = new TempConnectData[dgnum][];
 			for(ushort i=0; i<dgnum; i++) {
-				// e.Cancel is checked between shapes, not mid-record; a cancel leaves empty lists
+				// A cancel is checked between shapes, not mid-record; it leaves empty lists
 				// rather than a half-loaded map.
-				if(e.Cancel) {
+				if(((BackgroundWorker)sender).CancellationPending) {
+					e.Cancel = true;
 					Reset();
 					return;
 				}
@@ -2304,7 +2361,8 @@ namespace EvreMex.Plugin.IdeaMap
 			}
 			ushort	lbnum = br.ReadUInt16();
 			for(ushort i=0; i<lbnum; i++) {
-				if(e.Cancel) {
+				if(((BackgroundWorker)sender).CancellationPending) {
+					e.Cancel = true;
 					Reset();
 					return;
 				}

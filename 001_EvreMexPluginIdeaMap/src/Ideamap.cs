@@ -222,6 +222,8 @@ namespace EvreMex.Plugin.IdeaMap
 
             g.DrawPath(pen, path);
             pen.Dispose();
+            // Each caller hands over a path of its own.
+            path.Dispose();
         }
         public static void Draw(Graphics g, RectangleF rect, DiagramType type, DrawStyle drawstyle, Color color, Color lncolor)
         {

@@ -73,9 +73,9 @@ namespace EvreMex.Plugin.IdeaMap
 					break;
 				case LabelType.LeftArrow:
 					if(rect.Width < roundrad*2 || rect.Height < roundrad*2){
-						gp.AddLine(rect.Left, rect.Top, rect.Right, rect.Top+rect.Height/2);
-						gp.AddLine(rect.Right, rect.Top+rect.Height/2, rect.Left, rect.Bottom);
-						gp.AddLine(rect.Left, rect.Bottom, rect.Left, rect.Top);
+						gp.AddLine(rect.Right, rect.Top, rect.Left, rect.Top+rect.Height/2);
+						gp.AddLine(rect.Left, rect.Top+rect.Height/2, rect.Right, rect.Bottom);
+						gp.AddLine(rect.Right, rect.Bottom, rect.Right, rect.Top);
 						break;
 					}else if(roundrad > 0){
 						float x2 = rect.Left+roundrad*2;
@@ -148,6 +148,7 @@ namespace EvreMex.Plugin.IdeaMap
 				StringFormat strformat = StringFormat.GenericDefault;
 				strformat.LineAlignment = strformat.Alignment = StringAlignment.Center;
 				g.DrawString(text, font, fgbr, textbounds, strformat);
+				strformat.Dispose();
 				fgbr.Dispose();
 				font.Dispose();
 			}
@@ -163,6 +164,7 @@ namespace EvreMex.Plugin.IdeaMap
 			}
 			g.DrawPath(bdrpen, gp);
 			bdrpen.Dispose();
+			gp.Dispose();
         }
 	}
 }

@@ -42,6 +42,8 @@ namespace EvreMex.Plugin.IdeaMap{
 			LabelDraw.Draw(g, bounds, type, fontname, text,
 				fgcolor, bgcolor, lncolor, drawtransboder);
 			g.Transform = backup;
+			revised.Dispose();
+			backup.Dispose();
 		}
 		public PointF[] GetRotatedPoints(){
 			return GetRotatedPoints(angle, rect);

@@ -114,7 +114,8 @@ namespace EvreMex.Plugin.IdeaMap
 				case LabelType.RightArrow:
 				case LabelType.LeftArrow:
 					if(r.Width < rad*2 || r.Height < rad*2){
-						WritePolygon(style, new PointF(r.Left, r.Top), new PointF(r.Right, cy), new PointF(r.Left, r.Bottom));
+						float tip = ls.Type == LabelType.RightArrow ? r.Right : r.Left, back = r.Left+r.Right-tip;
+						WritePolygon(style, new PointF(back, r.Top), new PointF(tip, cy), new PointF(back, r.Bottom));
 						tb = RectangleF.Empty;
 					}else if(ls.Type == LabelType.RightArrow){
 						float x2 = r.Right-rad*2;

@@ -173,6 +173,12 @@ namespace EvreMexTests
 				b.SetWidth(60);
 				Host.Click(form, "tsSizeWidth");
 				Assert.Equal(a.Bounds.Width, b.Bounds.Width);
+				// Undo takes back the size, then the align, and the link follows.
+				Host.Click(form, "tsUndo");
+				Assert.Equal(60, b.Bounds.Width);
+				Host.Click(form, "tsUndo");
+				Assert.Equal(150, b.Bounds.Left);
+				Assert.Equal(new Point(150, 325), a.ConnectData[b].linecashe.Last());
 
 				// Bring forward on a mixed selection: each shape within its own list.
 				Box(form, 120, 110);

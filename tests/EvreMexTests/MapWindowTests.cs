@@ -80,6 +80,14 @@ namespace EvreMexTests
 				Host.Wait(() => !Host.Get<bool>(copy, "nowloading"));
 				Assert.Empty(EditTests.Diagrams(copy).Single().ConnectData);
 
+				// A stored map that can't be read is reported, and the window is usable again.
+				host.Main.Table.IFirebird.MergeData("CARD$IdeaMap", new[] { new DictionaryEntry("NAME", "plan"), new DictionaryEntry("DATA", new byte[] { 1, 0, 1 }) }.ToList(), "NAME");
+				string error = null;
+				Host.OnDialog(EvreMex.Plugin.Properties.Resources.str_Error, f => { error = f.Text; f.Close(); });
+				Host.Click(copy, "tsLoad");
+				Host.Wait(() => error != null);
+				Assert.False(Host.Get<bool>(copy, "nowloading"));
+
 				Host.OnDialog(EvreMex.Plugin.Properties.Resources.str_Confirm, f => f.Controls.OfType<Button>().Single(b => b.Text == "Yes").PerformClick());
 				Host.Click(copy, "tsDelDB");
 				Assert.Empty(Host.Get<ToolStripComboBox>(copy, "tsCmbDataName").Items);
