@@ -170,7 +170,7 @@ namespace EvreMex.Plugin.IdeaMap
 
         /// <summary>
         /// Fills the path, lays the optional glass highlight over it, then strokes the outline last
-        /// so the line stays on top of both fills. The path is consumed here but not disposed.
+        /// so the line stays on top of both fills. The path is disposed here.
         /// </summary>
         static void FillPath(Graphics g, GraphicsPath path, RectangleF rect, DrawStyle drawstyle, Color color, Color lncolor)
         {
