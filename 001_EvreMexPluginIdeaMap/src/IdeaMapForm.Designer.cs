@@ -97,10 +97,10 @@ namespace EvreMex.Plugin.IdeaMap
 			this.vsb = new System.Windows.Forms.VScrollBar();
 			this.hsb = new System.Windows.Forms.HScrollBar();
 			this.cmenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-			this.cmMoveFront = new System.Windows.Forms.ToolStripMenuItem();
-			this.cmMoveForword = new System.Windows.Forms.ToolStripMenuItem();
-			this.cmMoveBack = new System.Windows.Forms.ToolStripMenuItem();
-			this.cmMoveBackword = new System.Windows.Forms.ToolStripMenuItem();
+			this.cmMoveForward = new System.Windows.Forms.ToolStripMenuItem();
+			this.cmMoveToFront = new System.Windows.Forms.ToolStripMenuItem();
+			this.cmMoveBackward = new System.Windows.Forms.ToolStripMenuItem();
+			this.cmMoveToBack = new System.Windows.Forms.ToolStripMenuItem();
 			this.cmCepTrans = new System.Windows.Forms.ToolStripSeparator();
 			this.cmTransfer = new System.Windows.Forms.ToolStripMenuItem();
 			this.cmCepModify = new System.Windows.Forms.ToolStripSeparator();
@@ -507,10 +507,10 @@ namespace EvreMex.Plugin.IdeaMap
 			// cmenu
 			// 
 			this.cmenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.cmMoveFront,
-            this.cmMoveForword,
-            this.cmMoveBack,
-            this.cmMoveBackword,
+            this.cmMoveForward,
+            this.cmMoveToFront,
+            this.cmMoveBackward,
+            this.cmMoveToBack,
             this.cmCepTrans,
             this.cmTransfer,
             this.cmCepModify,
@@ -519,29 +519,29 @@ namespace EvreMex.Plugin.IdeaMap
 			resources.ApplyResources(this.cmenu, "cmenu");
 			this.cmenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnCMenuOpening);
 			// 
-			// cmMoveFront
+			// cmMoveForward
 			// 
-			this.cmMoveFront.Name = "cmMoveFront";
-			resources.ApplyResources(this.cmMoveFront, "cmMoveFront");
-			this.cmMoveFront.Click += new System.EventHandler(this.cmMoveFront_Click);
+			this.cmMoveForward.Name = "cmMoveForward";
+			resources.ApplyResources(this.cmMoveForward, "cmMoveForward");
+			this.cmMoveForward.Click += new System.EventHandler(this.cmMoveForward_Click);
 			// 
-			// cmMoveForword
+			// cmMoveToFront
 			// 
-			this.cmMoveForword.Name = "cmMoveForword";
-			resources.ApplyResources(this.cmMoveForword, "cmMoveForword");
-			this.cmMoveForword.Click += new System.EventHandler(this.cmMoveForword_Click);
+			this.cmMoveToFront.Name = "cmMoveToFront";
+			resources.ApplyResources(this.cmMoveToFront, "cmMoveToFront");
+			this.cmMoveToFront.Click += new System.EventHandler(this.cmMoveToFront_Click);
 			// 
-			// cmMoveBack
+			// cmMoveBackward
 			// 
-			this.cmMoveBack.Name = "cmMoveBack";
-			resources.ApplyResources(this.cmMoveBack, "cmMoveBack");
-			this.cmMoveBack.Click += new System.EventHandler(this.cmMoveBack_Click);
+			this.cmMoveBackward.Name = "cmMoveBackward";
+			resources.ApplyResources(this.cmMoveBackward, "cmMoveBackward");
+			this.cmMoveBackward.Click += new System.EventHandler(this.cmMoveBackward_Click);
 			// 
-			// cmMoveBackword
+			// cmMoveToBack
 			// 
-			this.cmMoveBackword.Name = "cmMoveBackword";
-			resources.ApplyResources(this.cmMoveBackword, "cmMoveBackword");
-			this.cmMoveBackword.Click += new System.EventHandler(this.cmMoveBackword_Click);
+			this.cmMoveToBack.Name = "cmMoveToBack";
+			resources.ApplyResources(this.cmMoveToBack, "cmMoveToBack");
+			this.cmMoveToBack.Click += new System.EventHandler(this.cmMoveToBack_Click);
 			// 
 			// cmCepTrans
 			// 
@@ -645,10 +645,10 @@ namespace EvreMex.Plugin.IdeaMap
 		private System.Windows.Forms.ToolStripTextBox tsTxtIndex;
 
 		private System.Windows.Forms.ContextMenuStrip cmenu;
-		private System.Windows.Forms.ToolStripMenuItem cmMoveFront;
-		private System.Windows.Forms.ToolStripMenuItem cmMoveForword;
-		private System.Windows.Forms.ToolStripMenuItem cmMoveBack;
-		private System.Windows.Forms.ToolStripMenuItem cmMoveBackword;
+		private System.Windows.Forms.ToolStripMenuItem cmMoveForward;
+		private System.Windows.Forms.ToolStripMenuItem cmMoveToFront;
+		private System.Windows.Forms.ToolStripMenuItem cmMoveBackward;
+		private System.Windows.Forms.ToolStripMenuItem cmMoveToBack;
 
 		private System.Windows.Forms.ToolStripDropDownButton tsLineColor;
 		private System.Windows.Forms.ToolStripSeparator cmCepModify;

@@ -133,10 +133,10 @@ namespace EvreMex.Plugin.IdeaMap
 				}
 			}
 
-			IdeaMap.util.ModifyShortcutToMenu(cmMoveFront, "Extra3");
-			IdeaMap.util.ModifyShortcutToMenu(cmMoveForword, "Extra4");
-			IdeaMap.util.ModifyShortcutToMenu(cmMoveBack, "Extra5");
-			IdeaMap.util.ModifyShortcutToMenu(cmMoveBackword, "Extra6");
+			IdeaMap.util.ModifyShortcutToMenu(cmMoveForward, "Extra3");
+			IdeaMap.util.ModifyShortcutToMenu(cmMoveToFront, "Extra4");
+			IdeaMap.util.ModifyShortcutToMenu(cmMoveBackward, "Extra5");
+			IdeaMap.util.ModifyShortcutToMenu(cmMoveToBack, "Extra6");
 			IdeaMap.util.ModifyShortcutToMenu(cmModifyText, "Extra7");
 
 			UpdateMenu();
@@ -1599,7 +1599,7 @@ namespace EvreMex.Plugin.IdeaMap
 			return -1;
 		}
 
-		private void cmMoveForword_Click(object sender, EventArgs e)
+		private void cmMoveToFront_Click(object sender, EventArgs e)
 		{
 			foreach(Shape s in shape_sel) {
 				int	pos = FindIndex(s, s is DiagramShape);
@@ -1618,7 +1618,7 @@ namespace EvreMex.Plugin.IdeaMap
 			Invalidate();
 		}
 
-		private void cmMoveBackword_Click(object sender, EventArgs e)
+		private void cmMoveToBack_Click(object sender, EventArgs e)
 		{
 			foreach(Shape s in shape_sel) {
 				int	pos = FindIndex(s, s is DiagramShape);
@@ -1655,7 +1655,7 @@ namespace EvreMex.Plugin.IdeaMap
 		/// Moves each selected shape above the next unselected shape in its list that overlaps it,
 		/// rather than straight to the top.
 		/// </summary>
-		private void cmMoveFront_Click(object sender, EventArgs e)
+		private void cmMoveForward_Click(object sender, EventArgs e)
 		{
 			foreach(Shape s in shape_sel) {
 				int count = s is DiagramShape ? diagram_list.Count : label_list.Count;
@@ -1689,7 +1689,7 @@ namespace EvreMex.Plugin.IdeaMap
 			Invalidate();
 		}
 
-		private void cmMoveBack_Click(object sender, EventArgs e)
+		private void cmMoveBackward_Click(object sender, EventArgs e)
 		{
 			foreach(Shape s in shape_sel) {
 				int	pos = FindIndex(s, s is DiagramShape);
@@ -2479,16 +2479,16 @@ namespace EvreMex.Plugin.IdeaMap
 				item = tsZoomIn;
 				break;
 			case "Extra3":
-				item = cmMoveFront;
+				item = cmMoveForward;
 				break;
 			case "Extra4":
-				item = cmMoveForword;
+				item = cmMoveToFront;
 				break;
 			case "Extra5":
-				item = cmMoveBack;
+				item = cmMoveBackward;
 				break;
 			case "Extra6":
-				item = cmMoveBackword;
+				item = cmMoveToBack;
 				break;
 			case "Extra7":
 				item = cmModifyText;

@@ -185,7 +185,7 @@ namespace EvreMexTests
 				form.SelectedShapes.Clear();
 				form.SelectedShapes.Add(a);
 				form.SelectedShapes.Add(Labels(form)[0]);
-				Host.Click(form, "cmMoveFront");
+				Host.Click(form, "cmMoveForward");
 				Assert.Same(a, Diagrams(form).Last());
 			}
 		}
