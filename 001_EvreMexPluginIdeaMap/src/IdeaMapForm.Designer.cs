@@ -101,9 +101,9 @@ namespace EvreMex.Plugin.IdeaMap
 			this.cmMoveToFront = new System.Windows.Forms.ToolStripMenuItem();
 			this.cmMoveBackward = new System.Windows.Forms.ToolStripMenuItem();
 			this.cmMoveToBack = new System.Windows.Forms.ToolStripMenuItem();
-			this.cmCepTrans = new System.Windows.Forms.ToolStripSeparator();
+			this.cmSepTrans = new System.Windows.Forms.ToolStripSeparator();
 			this.cmTransfer = new System.Windows.Forms.ToolStripMenuItem();
-			this.cmCepModify = new System.Windows.Forms.ToolStripSeparator();
+			this.cmSepModify = new System.Windows.Forms.ToolStripSeparator();
 			this.cmModifyText = new System.Windows.Forms.ToolStripMenuItem();
 			this.pctWait = new System.Windows.Forms.PictureBox();
 			this.tool.SuspendLayout();
@@ -511,9 +511,9 @@ namespace EvreMex.Plugin.IdeaMap
             this.cmMoveToFront,
             this.cmMoveBackward,
             this.cmMoveToBack,
-            this.cmCepTrans,
+            this.cmSepTrans,
             this.cmTransfer,
-            this.cmCepModify,
+            this.cmSepModify,
             this.cmModifyText});
 			this.cmenu.Name = "cmenu";
 			resources.ApplyResources(this.cmenu, "cmenu");
@@ -543,20 +543,20 @@ namespace EvreMex.Plugin.IdeaMap
 			resources.ApplyResources(this.cmMoveToBack, "cmMoveToBack");
 			this.cmMoveToBack.Click += new System.EventHandler(this.cmMoveToBack_Click);
 			// 
-			// cmCepTrans
+			// cmSepTrans
 			// 
-			this.cmCepTrans.Name = "cmCepTrans";
-			resources.ApplyResources(this.cmCepTrans, "cmCepTrans");
+			this.cmSepTrans.Name = "cmSepTrans";
+			resources.ApplyResources(this.cmSepTrans, "cmSepTrans");
 			// 
 			// cmTransfer
 			// 
 			this.cmTransfer.Name = "cmTransfer";
 			resources.ApplyResources(this.cmTransfer, "cmTransfer");
 			// 
-			// cmCepModify
+			// cmSepModify
 			// 
-			this.cmCepModify.Name = "cmCepModify";
-			resources.ApplyResources(this.cmCepModify, "cmCepModify");
+			this.cmSepModify.Name = "cmSepModify";
+			resources.ApplyResources(this.cmSepModify, "cmSepModify");
 			// 
 			// cmModifyText
 			// 
@@ -651,7 +651,7 @@ namespace EvreMex.Plugin.IdeaMap
 		private System.Windows.Forms.ToolStripMenuItem cmMoveToBack;
 
 		private System.Windows.Forms.ToolStripDropDownButton tsLineColor;
-		private System.Windows.Forms.ToolStripSeparator cmCepModify;
+		private System.Windows.Forms.ToolStripSeparator cmSepModify;
 		private System.Windows.Forms.ToolStripMenuItem cmModifyText;
 		private System.Windows.Forms.PictureBox pctWait;
 		private System.Windows.Forms.ToolStripButton tsDelDB;
@@ -659,7 +659,7 @@ namespace EvreMex.Plugin.IdeaMap
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator7;
 		private System.Windows.Forms.ToolStripComboBox tsFontName;
 		private System.Windows.Forms.ToolStripMenuItem cmTransfer;
-		private System.Windows.Forms.ToolStripSeparator cmCepTrans;
+		private System.Windows.Forms.ToolStripSeparator cmSepTrans;
 		private System.Windows.Forms.ToolStrip tool_top;
 
 	}

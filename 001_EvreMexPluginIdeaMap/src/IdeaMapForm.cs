@@ -2038,9 +2038,9 @@ namespace EvreMex.Plugin.IdeaMap
 					break;
 				}
 			}
-			cmCepTrans.Visible = !alllabel;
+			cmSepTrans.Visible = !alllabel;
 			cmTransfer.Visible = !alllabel;
-			cmCepModify.Visible = alllabel;
+			cmSepModify.Visible = alllabel;
 			cmModifyText.Visible = alllabel;
 		}
 
