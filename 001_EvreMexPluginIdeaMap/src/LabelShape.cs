@@ -190,11 +190,11 @@ namespace EvreMex.Plugin.IdeaMap{
 			RectangleF[] rotbnds = GetRotateThumbRects(bnds);
 			// The first rotate pad, at the top-left corner, is drawn with a 2-pixel pen so it
 			// stands out from the other three.
-			bool matomei = true;
+			bool first = true;
 			foreach(RectangleF rot in rotbnds){
-				if(matomei){
+				if(first){
 					pen.Width = 2;
-					matomei = false;
+					first = false;
 				}else{
 					pen.Width = 1;
 				}
