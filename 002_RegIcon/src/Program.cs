@@ -54,10 +54,10 @@ namespace RegIcon
                 RegistryKey key = Registry.ClassesRoot.OpenSubKey(ext);
                 // The extension key's default value names its type key. It must be read before the
                 // extension key is deleted, or the type key can no longer be found.
-                var extForRegistryName = key.GetValue(string.Empty) as string;
+                var typeKeyName = key.GetValue(string.Empty) as string;
                 // A type key that is already gone does not keep the extension key.
-                if (!string.IsNullOrEmpty(extForRegistryName))
-                    Registry.ClassesRoot.DeleteSubKeyTree(extForRegistryName, false);
+                if (!string.IsNullOrEmpty(typeKeyName))
+                    Registry.ClassesRoot.DeleteSubKeyTree(typeKeyName, false);
                 key.Close();
                 Registry.ClassesRoot.DeleteSubKey(ext);
             }
@@ -66,7 +66,7 @@ namespace RegIcon
             }
         }
 
-        private static void RegistExt(string path, int pos, string ext, string name, string except)
+        private static void RegistExt(string path, int pos, string ext, string name, string description)
         {
             // Any failure only skips this extension, so registration of one type can be left
             // partly written.
@@ -77,7 +77,7 @@ namespace RegIcon
                 key.Close();
 
                 key = Registry.ClassesRoot.CreateSubKey(name);
-                key.SetValue(String.Empty, except);
+                key.SetValue(String.Empty, description);
                 key.Close();
 
                 key = Registry.ClassesRoot.CreateSubKey(name + "\\shell\\open\\command");
