@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using EvreMex.Plugin;
 using System.Drawing.Drawing2D;
 
 namespace EvreMex.Plugin.IdeaMap
@@ -172,9 +171,9 @@ namespace EvreMex.Plugin.IdeaMap
 				double rx = bounds.Height/2;
 				int adj = (int)(rx*0.293);
 				bounds.X += adj;
-				bounds.Width -= (adj)*2;
+				bounds.Width -= adj*2;
 				bounds.Y += adj;
-				bounds.Height -= (adj)*2;
+				bounds.Height -= adj*2;
 			}else if(type == DiagramType.Diamond){
 				double hh = bounds.Height/2, hw = bounds.Width/2;
 				// The inner box is kept twice as wide as it is tall so its corners touch the
@@ -189,7 +188,7 @@ namespace EvreMex.Plugin.IdeaMap
 				double hh = bounds.Height/2, hw = bounds.Width/2;
 				// The same 2:1 inner box, sized so its corners lie on the ellipse: (2x/hw)^2 +
 				// (x/hh)^2 = 1.
-				double xx = 1/System.Math.Sqrt(4/(hw*hw)+1/(hh*hh)), yy = xx*2;
+				double xx = 1/Math.Sqrt(4/(hw*hw)+1/(hh*hh)), yy = xx*2;
 				bounds.Y += (int)(hh-xx);
 				bounds.Height = (int)(xx*2);
 				bounds.X += (int)(hw-yy);
@@ -205,7 +204,7 @@ namespace EvreMex.Plugin.IdeaMap
 		/// the box is tall and never wider than the image itself.
 		/// </summary>
 		public RectangleF SplitPicture(RectangleF bounds, out RectangleF thumb){
-			float zoom = (float)Math.Min(bounds.Height, image.Size.Width);
+			float zoom = Math.Min(bounds.Height, image.Size.Width);
 			RectangleF rect = new RectangleF(bounds.Left, bounds.Top, zoom, bounds.Height);
 			thumb = Tool.GraphicUtility.GetThumbnailRect(Rectangle.Round(rect), image.Size);
 			return new RectangleF(rect.Right + 1, bounds.Top, bounds.Width - rect.Width - 1, bounds.Height);
@@ -226,7 +225,7 @@ namespace EvreMex.Plugin.IdeaMap
 					GraphicsUnit.Pixel);
 			}
 			if(bounds.Width <= 0 || bounds.Height <= 0) return;
-			if(!string.IsNullOrEmpty((this.text)) && bounds.Height >= 1) {
+			if(!string.IsNullOrEmpty(this.text) && bounds.Height >= 1) {
 				SolidBrush foreBrush = new SolidBrush(this.fgcolor);
 				StringFormat strformat = StringFormat.GenericDefault;
 				strformat.LineAlignment = strformat.Alignment = StringAlignment.Center;
@@ -243,7 +242,7 @@ namespace EvreMex.Plugin.IdeaMap
 				}
 				// The font is scaled to 0.8 of the remaining height, so the text shrinks with the
 				// box and is cut off with an ellipsis instead of wrapping to fit.
-				using (Font font = new Font(fontname2, (float)bounds.Height*0.8f, GraphicsUnit.Pixel)){
+				using (Font font = new Font(fontname2, bounds.Height*0.8f, GraphicsUnit.Pixel)){
 					g.DrawString(this.text, font, foreBrush, bounds, strformat);
 				}
 				strformat.Dispose();

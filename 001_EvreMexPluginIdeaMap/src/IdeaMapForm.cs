@@ -400,7 +400,7 @@ namespace EvreMex.Plugin.IdeaMap
 			IVVReceivable recv = openitem.Tag as IVVReceivable;
 			Type type = recv.FormType;
 			foreach(IReceiveCard rc in FormUtility.EnumTarget<IReceiveCard>((TreeNode)this.Tag, true)) {
-				if(rc == (IReceiveCard)this)
+				if(rc == this)
 					continue;
 				if(rc.GetType().Equals(type)) {
 					ToolStripItem item = items.Add(((Control)rc).Text);
@@ -768,7 +768,7 @@ namespace EvreMex.Plugin.IdeaMap
 					kvp.Key.ConnectData.Remove(ds);
 				}
 				ds.ConnectData.Clear();
-				diagram_list.Remove((DiagramShape)ssd.shape);
+				diagram_list.Remove(ds);
 			}
 			foreach(ShapeSortData ssd in lbllist) {
 				dlist.Add(ssd.shape, new ShapeDataBF(ssd.pos, ssd.data, null));
@@ -809,11 +809,9 @@ namespace EvreMex.Plugin.IdeaMap
 				Invalidate();
 			}
 			Dictionary<Shape, ShapeDataBF>	dlist = new Dictionary<Shape, ShapeDataBF>();
-			LabelData old = null;
-			LabelData nw = new LabelData(ls);
 			// Position label_list.Count - 1 is recorded because the label has just been appended
 			// at the end.
-			dlist.Add(ls, new ShapeDataBF(label_list.Count - 1, old, nw));
+			dlist.Add(ls, new ShapeDataBF(label_list.Count - 1, null, new LabelData(ls)));
 			history.Append(dlist);
 
 			UpdateUndoRedoButton();
@@ -858,9 +856,7 @@ namespace EvreMex.Plugin.IdeaMap
 			// The index box moves on to the next card, so repeated adds place successive cards.
 			tsTxtIndex.Text = table.GetSkippedNumber(index, 1).ToString();
 			Dictionary<Shape, ShapeDataBF>	dlist = new Dictionary<Shape, ShapeDataBF>();
-			DiagramData old = null;
-			DiagramData nw = new DiagramData(s);
-			dlist.Add(s, new ShapeDataBF(diagram_list.Count-1, old, nw));
+			dlist.Add(s, new ShapeDataBF(diagram_list.Count-1, null, new DiagramData(s)));
 			history.Append(dlist);
 
 			UpdateUndoRedoButton();
@@ -1546,7 +1542,7 @@ namespace EvreMex.Plugin.IdeaMap
 									connect_start.Connect(dest, edittype, (ConnectorOrientation)i, 
 										(tsSnap.Checked || tsSnapArrow.Checked ? ConnectLineType.Snap : ConnectLineType.Straight), 
 										tsStraightArrow.Checked || tsSnapArrow.Checked);
-									((DiagramShape)s).UpdateShapeConnectLine();
+									dest.UpdateShapeConnectLine();
 									ds1_2 = new DiagramData(connect_start);
 									ds2_2 = new DiagramData(dest);
 									ds2 = dest;
@@ -1602,7 +1598,6 @@ namespace EvreMex.Plugin.IdeaMap
 		private void cmMoveToFront_Click(object sender, EventArgs e)
 		{
 			foreach(Shape s in shape_sel) {
-				int	pos = FindIndex(s, s is DiagramShape);
 				if(s is DiagramShape) {
 					DiagramShape d = (DiagramShape)s;
 					diagram_list.Remove(d);
@@ -1621,7 +1616,6 @@ namespace EvreMex.Plugin.IdeaMap
 		private void cmMoveToBack_Click(object sender, EventArgs e)
 		{
 			foreach(Shape s in shape_sel) {
-				int	pos = FindIndex(s, s is DiagramShape);
 				if(s is DiagramShape) {
 					DiagramShape d = (DiagramShape)s;
 					diagram_list.Remove(d);

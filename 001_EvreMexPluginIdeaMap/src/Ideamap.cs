@@ -595,7 +595,7 @@ namespace EvreMex.Plugin.IdeaMap
                 else
                 {
                     // With no selection, a new diagram of this type is appended to the map.
-                    form.AppendDiagram((DiagramType)item.Index, Rectangle.Empty);
+                    form.AppendDiagram(dt, Rectangle.Empty);
                 }
             }
             else
@@ -614,7 +614,7 @@ namespace EvreMex.Plugin.IdeaMap
                 }
                 else
                 {
-                    form.AppendLabel((LabelType)item.Index, Rectangle.Empty);
+                    form.AppendLabel(lt, Rectangle.Empty);
                 }
             }
         }

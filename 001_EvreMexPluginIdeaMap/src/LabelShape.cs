@@ -30,8 +30,8 @@ namespace EvreMex.Plugin.IdeaMap{
 		public void Draw(Graphics g, RectangleF bounds, bool drawtransboder){
 			float gx = rect.Left+rect.Width/2;
 			float gy = rect.Top+rect.Height/2;
-			System.Drawing.Drawing2D.Matrix backup = g.Transform;
-			System.Drawing.Drawing2D.Matrix revised = backup.Clone();
+			Matrix backup = g.Transform;
+			Matrix revised = backup.Clone();
 			// Prepend moves the origin to the label centre and then rotates, so the label is drawn
 			// centred on (0,0) while keeping any outer transform.
 			revised.Translate(gx, gy, MatrixOrder.Prepend);
@@ -49,15 +49,15 @@ namespace EvreMex.Plugin.IdeaMap{
 			return GetRotatedPoints(angle, rect);
 		}
         public static PointF[] GetRotatedPoints(int angle, RectangleF rect, double center_x, double center_y){
-            double dang= (double)angle*Math.PI/180;
+            double dang= angle*Math.PI/180;
             PointF[] pts=new PointF[4];
             pts[0]=new PointF(rect.Left, rect.Top);
             pts[1]=new PointF(rect.Right, rect.Top);
             pts[2]=new PointF(rect.Right, rect.Bottom);
             pts[3]=new PointF(rect.Left, rect.Bottom);
             for(int i=0;i<4;i++){
-                double tx=(double)pts[i].X-center_x;
-                double ty=(double)pts[i].Y-center_y;
+                double tx=pts[i].X-center_x;
+                double ty=pts[i].Y-center_y;
                 double cx=tx*Math.Cos(dang)-ty*Math.Sin(dang);
                 double cy=tx*Math.Sin(dang)+ty*Math.Cos(dang);
                 pts[i].X=(float)(cx+center_x);
@@ -94,9 +94,9 @@ namespace EvreMex.Plugin.IdeaMap{
         /// it against the unrotated rect.
         /// </summary>
         public static bool Contains(RectangleF rect, int angle, Point pt, double cx, double cy){
-            double px = (double)pt.X-cx;
-            double py = (double)pt.Y-cy;
-            double ang = -(double)angle*Math.PI/180;
+            double px = pt.X-cx;
+            double py = pt.Y-cy;
+            double ang = -angle*Math.PI/180;
             double x = px*Math.Cos(ang) - py*Math.Sin(ang);
             double y = px*Math.Sin(ang) + py*Math.Cos(ang);
             float fx = (float)(x + cx), fy = (float)(y + cy);
