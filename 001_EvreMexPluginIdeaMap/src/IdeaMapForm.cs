@@ -916,10 +916,10 @@ namespace EvreMex.Plugin.IdeaMap
 
 			if(tsShowGrid.Checked) {
 				int	grid;
-				// Grid spacing widens as zoom falls so the lines do not crowd: 10 units at 50 % or
-				// more, 50 at 10 %, 20 otherwise.
+				// Grid spacing widens as zoom falls so the lines do not crowd: the snap grid's 10 units
+				// at 50 % or more, 50 at 10 %, 20 otherwise.
 				if(zoom_rate >= 0.5F) {
-					grid = 10;
+					grid = grid_side;
 				}
 				else if(zoom_rate == 0.1F) {
 					grid = 50;
@@ -1526,10 +1526,10 @@ namespace EvreMex.Plugin.IdeaMap
 							continue;
 						DiagramShape dest = (DiagramShape)s;
 						RectangleF rc = RectToCanvas(s.Bounds);
-						// The target's hit area is grown by 7 pixels and each connector rect by
-						// 1/zoom_rate canvas units, so small anchors stay clickable when zoomed
-						// out.
-						rc.Inflate(7, 7);
+						// The target's hit area is grown by a connect pad's size in pixels and each
+						// connector rect by 1/zoom_rate canvas units, so small anchors stay
+						// clickable when zoomed out.
+						rc.Inflate(DiagramShape.csz, DiagramShape.csz);
 						if(rc.Contains(e.Location)) {
 							int i=0;
 							// The loop position i is cast to ConnectorOrientation, so the order
