@@ -50,8 +50,8 @@ namespace EvreMex
 				IVVCardFormPlugin p = plugin;
 				file.DropDownItems.Add("New " + plugin.PluginName, null, delegate { OpenForm(p); });
 			}
-			file.DropDownItems.Add("Save Image...", null, delegate { ActiveForm(f => f.OnClickSave(false)); });
-			file.DropDownItems.Add("Print...", null, delegate { ActiveForm(f => f.OnClickPrint()); });
+			file.DropDownItems.Add("Save Image...", null, delegate { WithActiveForm(f => f.OnClickSave(false)); });
+			file.DropDownItems.Add("Print...", null, delegate { WithActiveForm(f => f.OnClickPrint()); });
 			file.DropDownItems.Add("Exit", null, delegate { Close(); });
 			card.DropDownItems.Add("Rename Card...", null, delegate { RenameCard(); });
 			card.DropDownItems.Add("Delete Card...", null, delegate { DeleteCard(); });
@@ -93,7 +93,7 @@ namespace EvreMex
 			}
 		}
 
-		private void ActiveForm(Action<IVVForm> action)
+		private void WithActiveForm(Action<IVVForm> action)
 		{
 			IVVForm form = ActiveMdiChild as IVVForm;
 			if(form != null) action(form);
