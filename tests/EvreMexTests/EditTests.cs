@@ -8,7 +8,7 @@ using Xunit;
 
 namespace EvreMexTests
 {
-	/// <summary>Editing a map through IdeaMapForm as the host stand-in makes it (jobs 2 to 12).</summary>
+	/// <summary>Editing a map through IdeaMapForm as the host stand-in makes it.</summary>
 	public class EditTests
 	{
 		internal static List<DiagramShape> Diagrams(IdeaMapForm form) { return Host.Get<List<DiagramShape>>(form, "diagram_list"); }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace EvreMexTests
 {
-	/// <summary>The rules the jobs rest on: handles, resize, grid, routing, links; and RegIcon.</summary>
+	/// <summary>The rules that editing a map rests on: handles, resize, grid, routing, links; and RegIcon.</summary>
 	public class RuleTests
 	{
 		[Fact]
