@@ -1390,13 +1390,7 @@ namespace EvreMex.Plugin.IdeaMap
 				else {
 					// Snapshots the selection before a move, resize or rotate so that mouse-up can
 					// record an undo step holding before and after states.
-					hist_before = new Dictionary<Shape, ShapeData>();
-					foreach(Shape s in shape_sel) {
-						if(s is DiagramShape)
-							hist_before.Add(s, new DiagramData((DiagramShape)s));
-						else
-							hist_before.Add(s, new LabelData((LabelShape)s));
-					}
+					SnapshotSelection();
 				}
 				if(shape_sel.Count == 1) {
 					// fontchange_lock stops the font combo from treating this display update as a
@@ -1822,7 +1816,7 @@ namespace EvreMex.Plugin.IdeaMap
 		}
 
 		/// <summary>
-		/// Snapshots the selection before an align or size, as mouse-down does before a move.
+		/// Snapshots the selection before an edit, so that its undo step holds the states before.
 		/// </summary>
 		private void SnapshotSelection()
 		{
@@ -2505,15 +2499,7 @@ namespace EvreMex.Plugin.IdeaMap
 			if(fontchange_lock)
 				return;
 
-			hist_before = new Dictionary<Shape, ShapeData>();
-			foreach(Shape s in shape_sel) {
-				if(s is DiagramShape) {
-					hist_before.Add(s, new DiagramData((DiagramShape)s));
-				}
-				else {
-					hist_before.Add(s, new LabelData((LabelShape)s));
-				}
-			}
+			SnapshotSelection();
 
 			Dictionary<Shape, ShapeDataBF> shlist = new Dictionary<Shape,ShapeDataBF>();
 			foreach(Shape s in shape_sel) {
